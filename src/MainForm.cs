@@ -15,7 +15,7 @@ namespace QrOrderInstaller
         readonly CheckBox launch = new CheckBox { Text = "安装完成后立即启动", Checked = true };
         readonly ProgressBar bar = new ProgressBar();
         readonly Label status = new Label { ForeColor = Consts.InkSoft };
-        readonly Button install = new Button { Text = "安装", BackColor = Consts.Brand, ForeColor = Color.White, FlatStyle = FlatStyle.Flat };
+        readonly Button install = new Button { Text = "安装", BackColor = Consts.Brand, ForeColor = Color.White };
         bool done;
 
         public MainForm(Dictionary<string, string> argMap)
@@ -29,7 +29,7 @@ namespace QrOrderInstaller
             ForeColor = Consts.Ink;
 
             Add(new Label { Text = Consts.AppTitle + "  " + Consts.Version, BackColor = Consts.Header, ForeColor = Color.White,
-                Font = new Font(Font.FontFamily, 16f), TextAlign = ContentAlignment.MiddleLeft, Padding = new Padding(20, 0, 0, 0) }, 0, 0, 520, 64);
+                TextAlign = ContentAlignment.MiddleLeft, Padding = new Padding(20, 0, 0, 0) }, 0, 0, 520, 64);
             dirBox.Text = opt.Dir;
             Add(dirBox, 24, 88, 388, 24);
             Add(new Button { Text = "浏览…" }, 420, 86, 76, 26).Click += (s, e) =>

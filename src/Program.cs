@@ -43,7 +43,7 @@ namespace QrOrderInstaller
                 catch (Exception ex)
                 {
                     CrashLog.Write("静默安装失败: " + ex);
-                    MessageBox.Show("安装失败:" + ex.Message, Consts.AppTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    Console.Error.WriteLine("安装失败:" + ex.Message);
                     return 1;
                 }
             }

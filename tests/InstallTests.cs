@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using Xunit;
@@ -19,10 +20,14 @@ namespace QrOrderInstaller.Tests
         {
             string dir = NewDir();
             var args = new[] { "--silent", "--dir", dir, "--no-desktop", "--no-autostart" };
-            Assert.Equal(0, typeof(Cli).Assembly.EntryPoint.Invoke(null, new object[] { args }));
+            var main = typeof(Cli).Assembly.EntryPoint;
+            Assert.Equal(0, main.Invoke(null, new object[] { args }));
             Assert.True(File.Exists(Path.Combine(dir, Consts.ExeName)));
             using (var k = Registry.CurrentUser.OpenSubKey(Consts.RegKey))
                 Assert.Equal(dir, k.GetValue("InstallLocation"));
+            var failed = Task.Run(() => main.Invoke(null, new object[] { new[] { "--silent", "--dir", Path.GetTempFileName() } }));
+            Assert.True(failed.Wait(9000));
+            Assert.Equal(1, failed.Result);
         }
 
         [Fact]
